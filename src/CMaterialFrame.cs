@@ -281,8 +281,9 @@ namespace MMCanvasV2Module
                 eTweenFrame.Opacity = this.Opacity;
                 this.CKeyFrame.CTweenAnimation.eTweenAnimation.TweenFrames.Add(eTweenFrame);
                 // ZIndex is stored relative to the key frame's start, the same offset used to look
-                // the tween frame up.
+                // the tween frame up; TimePoint is rounded up so that its TimeIndex is that offset.
                 eTweenFrame.ZIndex = this.ZIndex - this.CKeyFrame.StartIndex;
+                eTweenFrame.TimePoint = (eTweenFrame.ZIndex * 1000 + this.CMaterial.CSence.FPS - 1) / this.CMaterial.CSence.FPS;
                 ModuleCreator.TimeLineCreator.Instance.CreateTweenFrame(eTweenFrame);
             }
             // Rebuilt after every edit, because interpolated frames between stored ones depend on

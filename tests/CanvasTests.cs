@@ -1,5 +1,9 @@
+using System;
 using System.Drawing;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using GlobalPublic;
 using MMCanvasV2Module;
 using Xunit;
@@ -45,6 +49,25 @@ namespace MMCanvasV2Module.Tests
         static EditablePicture Picture(Canvas canvas, int index)
         {
             return canvas.CSence.CMaterials[index].EditablePicture;
+        }
+
+        static void Mouse(Canvas canvas, string name, MouseButtons button, int x, int y)
+        {
+            typeof(Control).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(canvas, new object[] { new MouseEventArgs(button, 1, x, y, 0) });
+        }
+
+        static void Drag(Canvas canvas, MouseButtons button, int x, int y, int dx, int dy)
+        {
+            Mouse(canvas, "OnMouseDown", button, x, y);
+            Mouse(canvas, "OnMouseMove", button, x + dx, y + dy);
+            Mouse(canvas, "OnMouseUp", button, x + dx, y + dy);
+        }
+
+        /// <summary>Sets the first numeric field of a properties editor as the user would.</summary>
+        static void TypeInEditor(string editorField, decimal value)
+        {
+            Control editor = (Control)typeof(EditablePicture).GetField(editorField, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            editor.Controls.OfType<NumericUpDown>().First().Value = value;
         }
 
         [Fact]
@@ -104,6 +127,98 @@ namespace MMCanvasV2Module.Tests
             canvas.ShowCFrame(40);
             Assert.Equal(210, Picture(canvas, 0).X);
             Assert.Equal(55, Picture(canvas, 0).Opacity);
+        }
+
+        [Fact]
+        public void DraggingAPictureWithoutTweenWritesMoveAndEdgeResizeToItsKeyFrame()
+        {
+            ESence eSence = new ESence { FPS = 10 };
+            EKeyFrame eKeyFrame = KeyFrame(Material(eSence), 0, 1000, 10);
+            Canvas canvas = Load(eSence);
+            canvas.ShowCFrame(3);
+
+            Drag(canvas, MouseButtons.Left, 20, 15, 30, 40);
+            Assert.Equal(new Rectangle(40, 45, 40, 30), new Rectangle(eKeyFrame.X, eKeyFrame.Y, eKeyFrame.Width, eKeyFrame.Height));
+            // Now selected: a press on its right edge resizes it.
+            Drag(canvas, MouseButtons.Left, 79, 60, 20, 0);
+            Assert.Equal(60, eKeyFrame.Width);
+            Assert.Equal(40, eKeyFrame.X);
+
+            canvas.ShowCFrame(5);
+            Assert.Equal(new Rectangle(40, 45, 60, 30), Picture(canvas, 0).Bounds);
+        }
+
+        [Fact]
+        public void AnEditInsideATweenBecomesOneStoredTweenFrameAtItsOwnFrame()
+        {
+            ESence eSence = TweenScene(30);
+            Canvas canvas = Load(eSence);
+            canvas.ShowCFrame(2);
+            Assert.Equal(23, Picture(canvas, 0).X);
+
+            StringWriter output = new StringWriter();
+            TextWriter standardOutput = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                Drag(canvas, MouseButtons.Left, 30, 15, 77, 0);
+            }
+            finally
+            {
+                Console.SetOut(standardOutput);
+            }
+
+            ETweenAnimation eTweenAnimation = eSence.Materials[0].KeyFrames[0].TweenAnimation;
+            Assert.Equal(2, eTweenAnimation.TweenFrames.Count);
+            Assert.Equal(2, eTweenAnimation.TweenFrames[1].ZIndex);
+            Assert.Contains("CreateTweenFrame: ZIndex 2,", output.ToString());
+            canvas.ShowCFrame(2);
+            Assert.Equal(100, Picture(canvas, 0).X);
+            canvas.ShowCFrame(1);
+            Assert.Equal(55, Picture(canvas, 0).X);
+            canvas.ShowCFrame(16);
+            Assert.Equal(155, Picture(canvas, 0).X);
+        }
+
+        [Fact]
+        public void RightDragInsideATweenShiftsTheWholeTween()
+        {
+            ESence eSence = TweenScene(25);
+            Canvas canvas = Load(eSence);
+            canvas.ShowCFrame(12);
+
+            Drag(canvas, MouseButtons.Right, 120, 15, 30, 20);
+
+            ETweenAnimation eTweenAnimation = eSence.Materials[0].KeyFrames[0].TweenAnimation;
+            Assert.Equal(new Point(40, 25), new Point(eTweenAnimation.StartTweenFrame.X, eTweenAnimation.StartTweenFrame.Y));
+            Assert.Single(eTweenAnimation.TweenFrames);
+            Assert.Equal(new Point(240, 25), new Point(eTweenAnimation.TweenFrames[0].X, eTweenAnimation.TweenFrames[0].Y));
+            canvas.ShowCFrame(12);
+            Assert.Equal(136, Picture(canvas, 0).X);
+        }
+
+        [Fact]
+        public void ThePropertiesEditorsEditTheSelectedPictureOnly()
+        {
+            ESence eSence = new ESence { FPS = 10 };
+            EKeyFrame eKeyFrame = KeyFrame(Material(eSence), 0, 1000, 10);
+            Canvas canvas = Load(eSence);
+            canvas.ShowCFrame(3);
+
+            Mouse(canvas, "OnMouseDown", MouseButtons.Left, 20, 15);
+            Mouse(canvas, "OnMouseUp", MouseButtons.Left, 20, 15);
+            TypeInEditor("opacityEditor", 90);
+            TypeInEditor("boundsEditor", 70);
+            Assert.Equal(90, eKeyFrame.Opacity);
+            Assert.Equal(70, eKeyFrame.X);
+
+            // A press on empty canvas takes the selection away.
+            Mouse(canvas, "OnMouseDown", MouseButtons.Left, 300, 300);
+            Mouse(canvas, "OnMouseUp", MouseButtons.Left, 300, 300);
+            TypeInEditor("opacityEditor", 30);
+            TypeInEditor("boundsEditor", 5);
+            Assert.Equal(90, eKeyFrame.Opacity);
+            Assert.Equal(70, eKeyFrame.X);
         }
     }
 }
