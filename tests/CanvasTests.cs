@@ -39,6 +39,16 @@ namespace MMCanvasV2Module.Tests
             return eSence;
         }
 
+        /// <summary>One material with one key frame from 0 to 1000 ms at 10 FPS, showing frame 3.</summary>
+        static Canvas KeyFrameCanvas(out EKeyFrame eKeyFrame)
+        {
+            ESence eSence = new ESence { FPS = 10 };
+            eKeyFrame = KeyFrame(Material(eSence), 0, 1000, 10);
+            Canvas canvas = Load(eSence);
+            canvas.ShowCFrame(3);
+            return canvas;
+        }
+
         static Canvas Load(ESence eSence)
         {
             Canvas canvas = new Canvas();
@@ -132,10 +142,8 @@ namespace MMCanvasV2Module.Tests
         [Fact]
         public void DraggingAPictureWithoutTweenWritesMoveAndEdgeResizeToItsKeyFrame()
         {
-            ESence eSence = new ESence { FPS = 10 };
-            EKeyFrame eKeyFrame = KeyFrame(Material(eSence), 0, 1000, 10);
-            Canvas canvas = Load(eSence);
-            canvas.ShowCFrame(3);
+            EKeyFrame eKeyFrame;
+            Canvas canvas = KeyFrameCanvas(out eKeyFrame);
 
             Drag(canvas, MouseButtons.Left, 20, 15, 30, 40);
             Assert.Equal(new Rectangle(40, 45, 40, 30), new Rectangle(eKeyFrame.X, eKeyFrame.Y, eKeyFrame.Width, eKeyFrame.Height));
@@ -200,10 +208,8 @@ namespace MMCanvasV2Module.Tests
         [Fact]
         public void ThePropertiesEditorsEditTheSelectedPictureOnly()
         {
-            ESence eSence = new ESence { FPS = 10 };
-            EKeyFrame eKeyFrame = KeyFrame(Material(eSence), 0, 1000, 10);
-            Canvas canvas = Load(eSence);
-            canvas.ShowCFrame(3);
+            EKeyFrame eKeyFrame;
+            Canvas canvas = KeyFrameCanvas(out eKeyFrame);
 
             Mouse(canvas, "OnMouseDown", MouseButtons.Left, 20, 15);
             Mouse(canvas, "OnMouseUp", MouseButtons.Left, 20, 15);
