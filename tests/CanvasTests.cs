@@ -73,6 +73,22 @@ namespace MMCanvasV2Module.Tests
             Mouse(canvas, "OnMouseUp", button, x + dx, y + dy);
         }
 
+        static string StandardOutputOf(Action action)
+        {
+            StringWriter output = new StringWriter();
+            TextWriter standardOutput = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(standardOutput);
+            }
+            return output.ToString();
+        }
+
         /// <summary>Sets the first numeric field of a properties editor as the user would.</summary>
         static void TypeInEditor(string editorField, decimal value)
         {
@@ -145,7 +161,7 @@ namespace MMCanvasV2Module.Tests
             EKeyFrame eKeyFrame;
             Canvas canvas = KeyFrameCanvas(out eKeyFrame);
 
-            Drag(canvas, MouseButtons.Left, 20, 15, 30, 40);
+            Assert.DoesNotContain("RefreshSenceThumbnail", StandardOutputOf(() => Drag(canvas, MouseButtons.Left, 20, 15, 30, 40)));
             Assert.Equal(new Rectangle(40, 45, 40, 30), new Rectangle(eKeyFrame.X, eKeyFrame.Y, eKeyFrame.Width, eKeyFrame.Height));
             // Now selected: a press on its right edge resizes it.
             Drag(canvas, MouseButtons.Left, 79, 60, 20, 0);
@@ -154,6 +170,9 @@ namespace MMCanvasV2Module.Tests
 
             canvas.ShowCFrame(5);
             Assert.Equal(new Rectangle(40, 45, 60, 30), Picture(canvas, 0).Bounds);
+            // An edit on frame 0 asks for the scene's thumbnail.
+            canvas.ShowCFrame(0);
+            Assert.Contains("RefreshSenceThumbnail", StandardOutputOf(() => Drag(canvas, MouseButtons.Left, 50, 55, 1, 0)));
         }
 
         [Fact]
@@ -164,22 +183,12 @@ namespace MMCanvasV2Module.Tests
             canvas.ShowCFrame(2);
             Assert.Equal(23, Picture(canvas, 0).X);
 
-            StringWriter output = new StringWriter();
-            TextWriter standardOutput = Console.Out;
-            Console.SetOut(output);
-            try
-            {
-                Drag(canvas, MouseButtons.Left, 30, 15, 77, 0);
-            }
-            finally
-            {
-                Console.SetOut(standardOutput);
-            }
+            string output = StandardOutputOf(() => Drag(canvas, MouseButtons.Left, 30, 15, 77, 0));
 
             ETweenAnimation eTweenAnimation = eSence.Materials[0].KeyFrames[0].TweenAnimation;
             Assert.Equal(2, eTweenAnimation.TweenFrames.Count);
             Assert.Equal(2, eTweenAnimation.TweenFrames[1].ZIndex);
-            Assert.Contains("CreateTweenFrame: ZIndex 2,", output.ToString());
+            Assert.Contains("CreateTweenFrame: ZIndex 2,", output);
             canvas.ShowCFrame(2);
             Assert.Equal(100, Picture(canvas, 0).X);
             canvas.ShowCFrame(1);
