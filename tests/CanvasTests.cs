@@ -66,6 +66,7 @@ namespace MMCanvasV2Module.Tests
             typeof(Control).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(canvas, new object[] { new MouseEventArgs(button, 1, x, y, 0) });
         }
 
+        /// <summary>Press, move by (dx, dy) and release; a click where the travel is 0.</summary>
         static void Drag(Canvas canvas, MouseButtons button, int x, int y, int dx, int dy)
         {
             Mouse(canvas, "OnMouseDown", button, x, y);
@@ -220,16 +221,14 @@ namespace MMCanvasV2Module.Tests
             EKeyFrame eKeyFrame;
             Canvas canvas = KeyFrameCanvas(out eKeyFrame);
 
-            Mouse(canvas, "OnMouseDown", MouseButtons.Left, 20, 15);
-            Mouse(canvas, "OnMouseUp", MouseButtons.Left, 20, 15);
+            Drag(canvas, MouseButtons.Left, 20, 15, 0, 0);
             TypeInEditor("opacityEditor", 90);
             TypeInEditor("boundsEditor", 70);
             Assert.Equal(90, eKeyFrame.Opacity);
             Assert.Equal(70, eKeyFrame.X);
 
             // A press on empty canvas takes the selection away.
-            Mouse(canvas, "OnMouseDown", MouseButtons.Left, 300, 300);
-            Mouse(canvas, "OnMouseUp", MouseButtons.Left, 300, 300);
+            Drag(canvas, MouseButtons.Left, 300, 300, 0, 0);
             TypeInEditor("opacityEditor", 30);
             TypeInEditor("boundsEditor", 5);
             Assert.Equal(90, eKeyFrame.Opacity);
