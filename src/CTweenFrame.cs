@@ -186,9 +186,17 @@ namespace MMCanvasV2Module
                     return timePoint;
                 }
             }
-            // The setter only writes the field, so for a frame with an entity the getter still
-            // returns the entity's time point.
-            set { timePoint = value; }
+            set
+            {
+                if (eTweenFrame != null)
+                {
+                    eTweenFrame.TimePoint = value;
+                }
+                else
+                {
+                    timePoint = value;
+                }
+            }
         }
 
         /// <summary>

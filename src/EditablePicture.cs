@@ -115,7 +115,7 @@ namespace MMCanvasV2Module
             set
             {
                 // Copies the frame's values into the control; the control does not follow later
-                // frame changes until set again.
+                // frame changes until set again. The shown bounds become the last written ones.
                 this.cMaterialFrame = value;
                 this.X = cMaterialFrame.X;
                 this.Y = cMaterialFrame.Y;
@@ -123,6 +123,7 @@ namespace MMCanvasV2Module
                 this.Height = cMaterialFrame.Height;
                 this.Opacity = cMaterialFrame.Opacity;
                 this.Visible = cMaterialFrame.Visible;
+                this.lastBounds = this.Bounds;
             }
         }
 
@@ -181,6 +182,7 @@ namespace MMCanvasV2Module
                     tweenFrame.Y += this.Y - y;
                 }
                 this.CMaterialFrame.CKeyFrame.CTweenAnimation.ResetCTweenFrame();
+                this.lastBounds = this.Bounds;
             }
         }
 
@@ -343,6 +345,7 @@ namespace MMCanvasV2Module
                 this.CMaterialFrame.Width = this.Width;
                 this.CMaterialFrame.Height = this.Height;
                 this.CMaterialFrame.Opacity = this.Opacity;
+                this.lastBounds = this.Bounds;
                 // Values are written before the reset so the new tween frame entity and the
                 // rebuild use them.
                 this.CMaterialFrame.ResetCMaterialFrame();

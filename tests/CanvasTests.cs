@@ -196,6 +196,9 @@ namespace MMCanvasV2Module.Tests
             Assert.Equal(55, Picture(canvas, 0).X);
             canvas.ShowCFrame(16);
             Assert.Equal(155, Picture(canvas, 0).X);
+            // Dragged back to the bounds of the earlier edit: still an edit of this frame.
+            Drag(canvas, MouseButtons.Left, 175, 20, -55, 0);
+            Assert.Equal(3, eTweenAnimation.TweenFrames.Count);
         }
 
         [Fact]
@@ -211,8 +214,11 @@ namespace MMCanvasV2Module.Tests
             Assert.Equal(new Point(40, 25), new Point(eTweenAnimation.StartTweenFrame.X, eTweenAnimation.StartTweenFrame.Y));
             Assert.Single(eTweenAnimation.TweenFrames);
             Assert.Equal(new Point(240, 25), new Point(eTweenAnimation.TweenFrames[0].X, eTweenAnimation.TweenFrames[0].Y));
+            // A left drag back to where it was stores a tween frame there.
+            Drag(canvas, MouseButtons.Left, 155, 40, -30, -20);
+            Assert.Equal(2, eTweenAnimation.TweenFrames.Count);
             canvas.ShowCFrame(12);
-            Assert.Equal(136, Picture(canvas, 0).X);
+            Assert.Equal(106, Picture(canvas, 0).X);
         }
 
         [Fact]
@@ -226,13 +232,16 @@ namespace MMCanvasV2Module.Tests
             TypeInEditor("boundsEditor", 70);
             Assert.Equal(90, eKeyFrame.Opacity);
             Assert.Equal(70, eKeyFrame.X);
+            // A mouse drag back to where it was shown is written too.
+            Drag(canvas, MouseButtons.Left, 90, 20, -60, 0);
+            Assert.Equal(10, eKeyFrame.X);
 
             // A press on empty canvas takes the selection away.
             Drag(canvas, MouseButtons.Left, 300, 300, 0, 0);
             TypeInEditor("opacityEditor", 30);
             TypeInEditor("boundsEditor", 5);
             Assert.Equal(90, eKeyFrame.Opacity);
-            Assert.Equal(70, eKeyFrame.X);
+            Assert.Equal(10, eKeyFrame.X);
         }
     }
 }
