@@ -214,11 +214,12 @@ namespace MMCanvasV2Module.Tests
             Assert.Equal(new Point(40, 25), new Point(eTweenAnimation.StartTweenFrame.X, eTweenAnimation.StartTweenFrame.Y));
             Assert.Single(eTweenAnimation.TweenFrames);
             Assert.Equal(new Point(240, 25), new Point(eTweenAnimation.TweenFrames[0].X, eTweenAnimation.TweenFrames[0].Y));
-            // A left drag back to where it was stores a tween frame there.
-            Drag(canvas, MouseButtons.Left, 155, 40, -30, -20);
-            Assert.Equal(2, eTweenAnimation.TweenFrames.Count);
             canvas.ShowCFrame(12);
-            Assert.Equal(106, Picture(canvas, 0).X);
+            Assert.Equal(136, Picture(canvas, 0).X);
+            // A left drag back to where it was before a right-drag stores a tween frame there.
+            Drag(canvas, MouseButtons.Right, 160, 30, 10, 0);
+            Drag(canvas, MouseButtons.Left, 170, 30, -10, 0);
+            Assert.Equal(2, eTweenAnimation.TweenFrames.Count);
         }
 
         [Fact]
