@@ -206,7 +206,7 @@ namespace MMCanvasV2Module
                     {
                         return 0;
                     }
-                    return System.Linq.Enumerable.Max(System.Linq.Enumerable.OfType<CMaterial>(this.owner.CMaterials), m => m.CMaterialFrames.Count);
+                    return this.owner.CMaterials.OfType<CMaterial>().Max(m => m.CMaterialFrames.Count);
                 }
             }
 
