@@ -65,7 +65,7 @@ namespace MMCanvasV2Module
 
         public CTweenAnimation()
         {
-            this.cTweenFrames = new CTweenAnimation.CTweenFrameCollection(this);
+            this.cTweenFrames = new CTweenFrameCollection(this);
         }
         /// <summary>
         /// 创建补间帧
@@ -129,12 +129,12 @@ namespace MMCanvasV2Module
                     // Linear interpolation between neighbours; e.g. last at index 0 with X 100,
                     // next at index 10 with X 200, index 4 gives 100-(-4/-10)*(-100)=140.
                     // Truncated to int.
-                    mTweenFrame.X = (int)(lastCTweenFrame.X - (float)(lastCTweenFrame.TimeIndex - i) / (float)(lastCTweenFrame.TimeIndex - nextCTweenFrame.TimeIndex) * (lastCTweenFrame.X - nextCTweenFrame.X));
-                    mTweenFrame.Y = (int)(lastCTweenFrame.Y - (float)(lastCTweenFrame.TimeIndex - i) / (float)(lastCTweenFrame.TimeIndex - nextCTweenFrame.TimeIndex) * (lastCTweenFrame.Y - nextCTweenFrame.Y));
-                    mTweenFrame.Width = (int)(lastCTweenFrame.Width - (float)(lastCTweenFrame.TimeIndex - i) / (float)(lastCTweenFrame.TimeIndex - nextCTweenFrame.TimeIndex) * (lastCTweenFrame.Width - nextCTweenFrame.Width));
-                    mTweenFrame.Height = (int)(lastCTweenFrame.Height - (float)(lastCTweenFrame.TimeIndex - i) / (float)(lastCTweenFrame.TimeIndex - nextCTweenFrame.TimeIndex) * (lastCTweenFrame.Height - nextCTweenFrame.Height));
-                    mTweenFrame.Opacity = (int)(lastCTweenFrame.Opacity - (float)(lastCTweenFrame.TimeIndex - i) / (float)(lastCTweenFrame.TimeIndex - nextCTweenFrame.TimeIndex) * (lastCTweenFrame.Opacity - nextCTweenFrame.Opacity));
-                    mTweenFrame.TimePoint = (int)(lastCTweenFrame.TimePoint - (float)(lastCTweenFrame.TimeIndex - i) / (float)(lastCTweenFrame.TimeIndex - nextCTweenFrame.TimeIndex) * (lastCTweenFrame.TimePoint - nextCTweenFrame.TimePoint));
+                    mTweenFrame.X = (int)(lastCTweenFrame.X - (float)(lastCTweenFrame.TimeIndex - i) / (lastCTweenFrame.TimeIndex - nextCTweenFrame.TimeIndex) * (lastCTweenFrame.X - nextCTweenFrame.X));
+                    mTweenFrame.Y = (int)(lastCTweenFrame.Y - (float)(lastCTweenFrame.TimeIndex - i) / (lastCTweenFrame.TimeIndex - nextCTweenFrame.TimeIndex) * (lastCTweenFrame.Y - nextCTweenFrame.Y));
+                    mTweenFrame.Width = (int)(lastCTweenFrame.Width - (float)(lastCTweenFrame.TimeIndex - i) / (lastCTweenFrame.TimeIndex - nextCTweenFrame.TimeIndex) * (lastCTweenFrame.Width - nextCTweenFrame.Width));
+                    mTweenFrame.Height = (int)(lastCTweenFrame.Height - (float)(lastCTweenFrame.TimeIndex - i) / (lastCTweenFrame.TimeIndex - nextCTweenFrame.TimeIndex) * (lastCTweenFrame.Height - nextCTweenFrame.Height));
+                    mTweenFrame.Opacity = (int)(lastCTweenFrame.Opacity - (float)(lastCTweenFrame.TimeIndex - i) / (lastCTweenFrame.TimeIndex - nextCTweenFrame.TimeIndex) * (lastCTweenFrame.Opacity - nextCTweenFrame.Opacity));
+                    mTweenFrame.TimePoint = (int)(lastCTweenFrame.TimePoint - (float)(lastCTweenFrame.TimeIndex - i) / (lastCTweenFrame.TimeIndex - nextCTweenFrame.TimeIndex) * (lastCTweenFrame.TimePoint - nextCTweenFrame.TimePoint));
                 }
                 this.CTweenFrames.Add(mTweenFrame);
             }
@@ -151,8 +151,7 @@ namespace MMCanvasV2Module
             public override int Add(CTweenFrame item)
             {
                 item.CTweenAnimation = this.owner;
-                int returnValue = base.Add(item);
-                return returnValue;
+                return base.Add(item);
             }
         }
     }
