@@ -105,38 +105,38 @@ namespace MMCanvasV2Module
             {
                 // A stored frame at this exact index is used as is, keeping its entity so edits
                 // write through.
-                CTweenFrame nTweenFrame = cTweenFrames.OrderBy(c => c.TimeIndex).FirstOrDefault(c => c.TimeIndex == i);
-                if (nTweenFrame != null)
+                CTweenFrame storedCTweenFrame = cTweenFrames.OrderBy(c => c.TimeIndex).FirstOrDefault(c => c.TimeIndex == i);
+                if (storedCTweenFrame != null)
                 {
-                    this.CTweenFrames.Add(nTweenFrame);
+                    this.CTweenFrames.Add(storedCTweenFrame);
                     continue;
                 }
                 CTweenFrame lastCTweenFrame = cTweenFrames.OrderBy(c => c.TimeIndex).LastOrDefault(c => c.TimeIndex < i);
                 CTweenFrame nextCTweenFrame = cTweenFrames.OrderBy(c => c.TimeIndex).FirstOrDefault(c => c.TimeIndex > i);
-                CTweenFrame mTweenFrame = new CTweenFrame() { CTweenAnimation = this };
+                CTweenFrame newCTweenFrame = new CTweenFrame() { CTweenAnimation = this };
                 // After the last stored frame, values are held constant up to endIndex.
                 if (nextCTweenFrame == null)
                 {
-                    mTweenFrame.X = lastCTweenFrame.X;
-                    mTweenFrame.Y = lastCTweenFrame.Y;
-                    mTweenFrame.Width = lastCTweenFrame.Width;
-                    mTweenFrame.Height = lastCTweenFrame.Height;
-                    mTweenFrame.Opacity = lastCTweenFrame.Opacity;
-                    mTweenFrame.TimePoint = lastCTweenFrame.TimePoint;
+                    newCTweenFrame.X = lastCTweenFrame.X;
+                    newCTweenFrame.Y = lastCTweenFrame.Y;
+                    newCTweenFrame.Width = lastCTweenFrame.Width;
+                    newCTweenFrame.Height = lastCTweenFrame.Height;
+                    newCTweenFrame.Opacity = lastCTweenFrame.Opacity;
+                    newCTweenFrame.TimePoint = lastCTweenFrame.TimePoint;
                 }
                 else
                 {
                     // Linear interpolation between neighbours; e.g. last at index 0 with X 100,
                     // next at index 10 with X 200, index 4 gives 100-(-4/-10)*(-100)=140.
                     // Truncated to int.
-                    mTweenFrame.X = (int)(lastCTweenFrame.X - (float)(lastCTweenFrame.TimeIndex - i) / (lastCTweenFrame.TimeIndex - nextCTweenFrame.TimeIndex) * (lastCTweenFrame.X - nextCTweenFrame.X));
-                    mTweenFrame.Y = (int)(lastCTweenFrame.Y - (float)(lastCTweenFrame.TimeIndex - i) / (lastCTweenFrame.TimeIndex - nextCTweenFrame.TimeIndex) * (lastCTweenFrame.Y - nextCTweenFrame.Y));
-                    mTweenFrame.Width = (int)(lastCTweenFrame.Width - (float)(lastCTweenFrame.TimeIndex - i) / (lastCTweenFrame.TimeIndex - nextCTweenFrame.TimeIndex) * (lastCTweenFrame.Width - nextCTweenFrame.Width));
-                    mTweenFrame.Height = (int)(lastCTweenFrame.Height - (float)(lastCTweenFrame.TimeIndex - i) / (lastCTweenFrame.TimeIndex - nextCTweenFrame.TimeIndex) * (lastCTweenFrame.Height - nextCTweenFrame.Height));
-                    mTweenFrame.Opacity = (int)(lastCTweenFrame.Opacity - (float)(lastCTweenFrame.TimeIndex - i) / (lastCTweenFrame.TimeIndex - nextCTweenFrame.TimeIndex) * (lastCTweenFrame.Opacity - nextCTweenFrame.Opacity));
-                    mTweenFrame.TimePoint = (int)(lastCTweenFrame.TimePoint - (float)(lastCTweenFrame.TimeIndex - i) / (lastCTweenFrame.TimeIndex - nextCTweenFrame.TimeIndex) * (lastCTweenFrame.TimePoint - nextCTweenFrame.TimePoint));
+                    newCTweenFrame.X = (int)(lastCTweenFrame.X - (float)(lastCTweenFrame.TimeIndex - i) / (lastCTweenFrame.TimeIndex - nextCTweenFrame.TimeIndex) * (lastCTweenFrame.X - nextCTweenFrame.X));
+                    newCTweenFrame.Y = (int)(lastCTweenFrame.Y - (float)(lastCTweenFrame.TimeIndex - i) / (lastCTweenFrame.TimeIndex - nextCTweenFrame.TimeIndex) * (lastCTweenFrame.Y - nextCTweenFrame.Y));
+                    newCTweenFrame.Width = (int)(lastCTweenFrame.Width - (float)(lastCTweenFrame.TimeIndex - i) / (lastCTweenFrame.TimeIndex - nextCTweenFrame.TimeIndex) * (lastCTweenFrame.Width - nextCTweenFrame.Width));
+                    newCTweenFrame.Height = (int)(lastCTweenFrame.Height - (float)(lastCTweenFrame.TimeIndex - i) / (lastCTweenFrame.TimeIndex - nextCTweenFrame.TimeIndex) * (lastCTweenFrame.Height - nextCTweenFrame.Height));
+                    newCTweenFrame.Opacity = (int)(lastCTweenFrame.Opacity - (float)(lastCTweenFrame.TimeIndex - i) / (lastCTweenFrame.TimeIndex - nextCTweenFrame.TimeIndex) * (lastCTweenFrame.Opacity - nextCTweenFrame.Opacity));
+                    newCTweenFrame.TimePoint = (int)(lastCTweenFrame.TimePoint - (float)(lastCTweenFrame.TimeIndex - i) / (lastCTweenFrame.TimeIndex - nextCTweenFrame.TimeIndex) * (lastCTweenFrame.TimePoint - nextCTweenFrame.TimePoint));
                 }
-                this.CTweenFrames.Add(mTweenFrame);
+                this.CTweenFrames.Add(newCTweenFrame);
             }
         }
 
