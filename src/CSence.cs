@@ -58,7 +58,7 @@ namespace MMCanvasV2Module
         public Canvas Canvas { get; set; }
 
         /// <summary>
-        /// 从实体化类转化为CSecne对象
+        /// 从实体化类转化为CSence对象
         /// </summary>
         /// <param name="eSence"></param>
         public void LoadFromESence(GlobalPublic.ESence eSence)
